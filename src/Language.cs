@@ -1,0 +1,14 @@
+using System.Xml.Serialization;
+using System.Collections.Generic;
+
+public class Language {
+    [XmlAttribute("dictionary")]
+	public Dictionary<string, string> dictionary;
+}
+
+public class LangItem {
+		[XmlAttribute]
+    public string id;
+		[XmlAttribute]
+    public string value;
+}
