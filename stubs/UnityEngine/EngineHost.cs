@@ -238,11 +238,12 @@ namespace UnityEngine
 
 		static bool Alive(MonoBehaviour mb) { return !mb.destroyed && mb.isActiveAndEnabled; }
 
-		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
+		// The most derived instance method of that name and arity, public or not.
 		static MethodInfo FindMethod(Type type, string name, int argc)
 		{
-			string key = type.AssemblyQualifiedName + ":" + name + ":" + argc;
+			(Type, string, int) key = (type, name, argc);
 			MethodInfo m;
 			if (methods.TryGetValue(key, out m)) return m;
 			for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)

@@ -20,7 +20,7 @@ namespace UnityEngine
 			foreach (Type t in components) AddComponent(t);
 		}
 
-		// Made by the engine (clones): the transform of the given type, no life cycle yet.
+		// With a transform of the given type (clones copy theirs).
 		internal GameObject(string name, Type transformType, bool engineMade)
 		{
 			this.name = name;
@@ -83,6 +83,12 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public T[] GetComponents<T>()
+		{
+			List<T> l = new List<T>();
+			foreach (Component c in components) if (!c.destroyed && c is T) l.Add((T)(object)c);
+			return l.ToArray();
+		}
 
 		Component GetComponentInChildren(Type type)
 		{

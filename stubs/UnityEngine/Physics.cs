@@ -8,6 +8,7 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public bool useGravity = true;
+		public float mass = 1f;
 	}
 
 	public class Collider : Component
@@ -125,23 +126,21 @@ namespace UnityEngine
 			if (rb != null && rb.gameObject != self.gameObject) EngineHost.SendMessageTo(rb.gameObject, message, other);
 		}
 
-		// A rigidbody rests on the terrain under it.
+		// A rigidbody rests on the highest terrain under it.
 		static void Ground(Rigidbody rb, List<Collider> terrains)
 		{
 			Vector3 p = rb.transform.position;
+			float h = float.NegativeInfinity;
 			foreach (Collider c in terrains)
 			{
 				TerrainCollider tc = (TerrainCollider)c;
 				Vector3 o = tc.transform.position, s = tc.terrainData.size;
 				if (p.x < o.x || p.z < o.z || p.x > o.x + s.x || p.z > o.z + s.z) continue;
-				float h = o.y + tc.terrainData.GetInterpolatedHeight((p.x - o.x) / s.x, (p.z - o.z) / s.z);
-				if (p.y < h)
-				{
-					rb.transform.position = new Vector3(p.x, h, p.z);
-					if (rb.velocity.y < 0) rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z);
-				}
-				return;
+				h = Math.Max(h, o.y + tc.terrainData.GetInterpolatedHeight((p.x - o.x) / s.x, (p.z - o.z) / s.z));
 			}
+			if (p.y >= h) return;
+			rb.transform.position = new Vector3(p.x, h, p.z);
+			if (rb.velocity.y < 0) rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z);
 		}
 	}
 }

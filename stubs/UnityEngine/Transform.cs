@@ -1,10 +1,11 @@
 // Part of the stand-in for the Unity engine: Transform (hierarchy, local and world placement) and RectTransform.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component
+	public class Transform : Component, IEnumerable
 	{
 		[NonSerialized] internal Transform parentT;
 		[NonSerialized] internal List<Transform> children = new List<Transform>();
@@ -84,6 +85,7 @@ namespace UnityEngine
 		internal Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
+		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
 		// A child by name or path (A/B/C), inactive ones included.
 		public Transform Find(string name)
@@ -103,33 +105,38 @@ namespace UnityEngine
 
 	public sealed class RectTransform : Transform
 	{
-		// Anchors are together, so the size is sizeDelta.
-		Vector2 m_AnchoredPosition, m_SizeDelta = new Vector2(100, 100), m_Pivot = new Vector2(0.5f, 0.5f);
+		// Anchors are together at the parent's centre: the size is sizeDelta and the anchored position is the local one.
+		Vector2 m_SizeDelta = new Vector2(100, 100), m_Pivot = new Vector2(0.5f, 0.5f);
 
 		internal RectTransform() { }
 
+		public Vector2 anchoredPosition
+		{
+			get { return new Vector2(localPosition.x, localPosition.y); }
+			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+		}
 		public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
 		public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 		public Rect rect { get { return new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y); } }
 
 		public Vector2 offsetMin
 		{
-			get { return m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
+			get { return anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
 			set
 			{
 				Vector2 offset = value - offsetMin;
 				m_SizeDelta = m_SizeDelta - offset;
-				m_AnchoredPosition = m_AnchoredPosition + Vector2.Scale(offset, Vector2.one - m_Pivot);
+				anchoredPosition = anchoredPosition + Vector2.Scale(offset, Vector2.one - m_Pivot);
 			}
 		}
 		public Vector2 offsetMax
 		{
-			get { return m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
+			get { return anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
 			set
 			{
 				Vector2 offset = value - offsetMax;
 				m_SizeDelta = m_SizeDelta + offset;
-				m_AnchoredPosition = m_AnchoredPosition + Vector2.Scale(offset, m_Pivot);
+				anchoredPosition = anchoredPosition + Vector2.Scale(offset, m_Pivot);
 			}
 		}
 	}
