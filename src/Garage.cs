@@ -4,9 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine.UI;
 
-using FPLibrary;
-
-using Analytics.Events;
 using Analytics;
 
 public class Garage : MonoBehaviour

@@ -2,8 +2,6 @@ using UnityEngine;
 
 using UnityEngine.UI;
 
-using Social;
-using Analytics.Events;
 using Analytics;
 
 public class Header : MonoBehaviour

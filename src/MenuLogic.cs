@@ -6,16 +6,7 @@ using System.Collections.Generic;
 
 using UnityEngine.UI;
 
-using FullInspector;
-using FPLibrary;
-
-using SoundTemplate;
-
 using Analytics;
-using Analytics.Events;
-
-using Social;
-
 using Random = UnityEngine.Random;
 
 public class MenuLogic : MonoBehaviour
@@ -135,7 +126,9 @@ public class MenuLogic : MonoBehaviour
 		switch (GameSettings.Instance.lastEvent)
 		{
 			case GameSettings.LastEvent.Menu: 
-				if(!PlayerProfile.Instance.ShowDailyRewards)
+				if (shouldstartWithLanguageSelector)
+					OnShowMenu(LanguageSelectorMenu);
+				else if(!PlayerProfile.Instance.ShowDailyRewards)
 				{
 						OnShowMenu(MainMenu);
 				}

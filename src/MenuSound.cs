@@ -2,7 +2,6 @@ using UnityEngine;
 
 using FMOD;
 using FMOD.Studio;
-using SoundTemplate;
 
 public class MenuSound : MonoBehaviour
 {

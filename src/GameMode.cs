@@ -1,0 +1,9 @@
+public enum GameMode
+{
+	Race,
+	Knockout,
+	ABRace,
+	Jam,
+	Collector,
+	Freeride
+}

@@ -1,0 +1,9 @@
+public enum GameState
+{
+	Starting,
+	Racing,
+	Ending,
+	Ended,
+	Paused,
+	ItemShopping
+}

@@ -1,0 +1,6 @@
+public enum InputType
+{
+	TouchAutoGas,
+	Touch,
+	Tilt
+}

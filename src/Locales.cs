@@ -1,0 +1,5 @@
+public enum Locales
+{
+	en,
+	hu
+}

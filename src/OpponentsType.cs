@@ -1,0 +1,5 @@
+public enum OpponentsType
+{
+	Random,
+	Same
+}

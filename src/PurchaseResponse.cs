@@ -1,0 +1,7 @@
+public enum PurchaseResponse
+{
+	RESULT_OK,
+	RESULT_FAIL,
+	RESULT_ITEM_ALREADY_OWNED,
+	RESULT_USER_CANCEL
+}

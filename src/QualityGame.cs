@@ -1,0 +1,6 @@
+public enum QualityGame
+{
+	Low,
+	Normal,
+	High
+}

@@ -1,0 +1,6 @@
+public enum QualityPosteffect
+{
+	QP_None,
+	QP_WithoutFlare,
+	QP_Full
+}

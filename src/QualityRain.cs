@@ -1,0 +1,6 @@
+public enum QualityRain
+{
+	QR_None,
+	QR_Simple,
+	QR_Complex
+}

@@ -1,0 +1,5 @@
+public enum QualitySandstorm
+{
+	QS_None,
+	QS_Simple
+}

@@ -1,0 +1,5 @@
+public enum QualityShader
+{
+	Simple,
+	Complex
+}

@@ -1,0 +1,5 @@
+public enum eDialogButton
+{
+	Ok,
+	Cancel_Ok
+}
