@@ -131,7 +131,8 @@ public class Driver : MonoBehaviour
         if (GameLogic.Instance != null 
             && GameLogic.Instance.GameState == GameState.Racing)
 		{
-            time += Time.deltaTime;
+            if (isRacing)
+                time += Time.deltaTime;
 			
 			if (GameLogic.Instance.GameMode == GameMode.Race ||
 				GameLogic.Instance.GameMode == GameMode.ABRace ||

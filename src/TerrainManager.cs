@@ -511,6 +511,7 @@ public class TerrainManager : MonoBehaviour
 					
 					GameObject.DestroyImmediate(newterrain);
 				}
+				CreateTrees(ref_terrain.terrainData);
 			}
 			else
 			{

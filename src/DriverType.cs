@@ -1,0 +1,6 @@
+public enum DriverType
+{
+	Unknown,
+	Player,
+	Computer
+}

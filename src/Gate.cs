@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Gate : MonoBehaviour
+{
+	public ParticleSystem[] particles;
+	public Driver LastDriver;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public struct MeshNode
+{
+	public int prefabIndex;
+	public Mesh mesh;
+}

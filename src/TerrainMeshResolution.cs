@@ -1,0 +1,6 @@
+public enum TerrainMeshResolution
+{
+	Default,
+	Half,
+	Quarter
+}
