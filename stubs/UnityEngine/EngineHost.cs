@@ -132,9 +132,6 @@ namespace UnityEngine
 		/// <summary>Sends OnApplicationFocus(focus) to every active MonoBehaviour, as the player does when the app gains or loses focus.</summary>
 		public static void SendFocus(bool focus) { Broadcast("OnApplicationFocus", focus); }
 
-		/// <summary>Sends OnApplicationPause(paused) to every active MonoBehaviour.</summary>
-		public static void SendPause(bool paused) { Broadcast("OnApplicationPause", paused); }
-
 		// ================= internals =================
 
 		internal static void Log(LogType type, string text)
