@@ -165,7 +165,7 @@ namespace Example
 			string typeName = path.Substring(0, dot);
 			string[] members = path.Substring(dot + 1).Split('.');
 
-			object target = Target(objectName, typeName);
+			object target = Target(objectName, typeName, members[0]);
 			if (target == null)
 			{
 				return;
@@ -202,8 +202,8 @@ namespace Example
 
 		// The component so named on the object, or the object itself for "GameObject"; with no such object, a
 		// class of that name: the one instance it keeps in a static Instance property, else the class itself (a
-		// Type: its static members).
-		static object Target(string objectName, string typeName)
+		// Type) when the member is one of its static members.
+		static object Target(string objectName, string typeName, string member)
 		{
 			GameObject go = EngineHost.Find(objectName);
 			if (go == null)
@@ -212,7 +212,14 @@ namespace Example
 				if (type != null && !typeof(Component).IsAssignableFrom(type))
 				{
 					PropertyInfo instance = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static);
-					return instance != null ? instance.GetValue(null, null) : type;
+					if (instance != null)
+					{
+						return instance.GetValue(null, null);
+					}
+					if (type.GetMember(member, BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).Length > 0)
+					{
+						return type;
+					}
 				}
 				Print("error: no object " + objectName);
 				return null;

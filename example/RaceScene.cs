@@ -87,7 +87,7 @@ namespace Example
 			logic.WrongCheckpoint = Make.Off(Make.Image("WrongCheckpoint", t));
 			Make.Text("WrongCheckpointText", logic.WrongCheckpoint.transform, "WRONG CHECKPOINT");
 
-			Transform positions = Make.UI("Positions", t).transform;
+			Transform positions = logic.PositionsLabel.transform;
 			logic.positionLabels = new PositionLabel[6];
 			for (int i = 0; i < 6; i++)
 			{

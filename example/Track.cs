@@ -123,7 +123,8 @@ namespace Example
 		}
 
 		// Track 0 of a mode: checkpoints from angle "from" to "to" on the loop (the finish line is the first of a
-		// closed circuit, else the last), the spline from behind the grid along them, and the grid.
+		// closed circuit, else the last), the spline along them (on a closed circuit from behind the grid, else
+		// from the start to the finish gate), and the grid.
 		static void Circuit(Transform mode, float from, float to, int count, bool closed)
 		{
 			Transform track = Make.Obj("0", mode).transform;
@@ -138,8 +139,8 @@ namespace Example
 
 			GameObject spline = Make.Off(Make.Obj("Spline", track));
 			spline.AddComponent<CurvySpline>();
-			float start = from + 40 / Radius;
-			float end = closed ? start - 2 * Mathf.PI : to - 10 / Radius;
+			float start = closed ? from + 40 / Radius : from;
+			float end = closed ? start - 2 * Mathf.PI : to;
 			for (int i = 0; i <= 40; i++)
 			{
 				Make.Obj("P" + i, spline.transform, OnLoop(Radius, start + (end - start) * i / 40));

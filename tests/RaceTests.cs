@@ -48,6 +48,7 @@ public class RaceTests : GameTest
 		Run("click ItemPanel ItemShop.OnBuyItem1 false", "click ItemPanel ItemShop.OnBuyItem1 true");
 		Assert.Equal(200, (int)P.Coins);
 		Assert.Equal("11", Text("item1/CounterBg/Counter"));
+		Assert.Equal("BUY 1\n$200", Text("item1/Buy1/mm.buy1"));
 		Run("click ItemPanel ItemShop.OnBuyItem3 true");
 		Assert.True(Active("CashPanel"));
 		Assert.False(Active("ItemPanel"));
@@ -91,8 +92,8 @@ public class RaceTests : GameTest
 		EngineHost.SetAxis("Vertical", 0);
 		Assert.True(Drive(() => player.LastCheckpointIndex == 3));
 		Assert.Equal(1, player.currentLap);
-		Assert.Equal("---", Text("Positions/Position1/Score"));
-		Assert.Matches("^\\+\\d+m$", Text("Positions/Position2/Score"));
+		Assert.Equal("---", Text("PositionsLabel/Position1/Score"));
+		Assert.Matches("^\\+\\d+m$", Text("PositionsLabel/Position2/Score"));
 		Assert.True(Drive(() => Active("IngameMessage")));
 		Assert.Equal("Final lap", G.IngameMessageText.text);
 		Assert.True(Drive(Ended));
