@@ -49,7 +49,6 @@ namespace Example
 				Event("Island Knockout", GameMode.Knockout, CareerSettings.eMaps.Hawaii, 0, 0, "SandDunes"),
 				Event("Dune Jam", GameMode.Jam, CareerSettings.eMaps.SandDunes, 0, 5, "RedRock3"),
 				Event("Meadow Collector", GameMode.Collector, CareerSettings.eMaps.Greenfields, 0, 5, null),
-				Event("Island Tour", GameMode.Freeride, CareerSettings.eMaps.Hawaii, 0, 0, null),
 				Event("Canyon Run", GameMode.ABRace, CareerSettings.eMaps.RedRock, 0, 0, null),
 			};
 

@@ -313,6 +313,7 @@ public class MenuLogic : MonoBehaviour
             yield return new WaitForSeconds(animTime);
 
 			sceneEnded = true;
+			GameSettings.Instance.lastEvent = GameSettings.Instance.GameType == GameType.Career ? GameSettings.LastEvent.Career : GameSettings.LastEvent.QuickRace;
 
 
 			if (GameSettings.Instance.GameType == GameType.Career)

@@ -106,15 +106,14 @@ public class MenuTests : GameTest
 	[Fact]
 	public void Job07_StartRace_CareerWithoutFuelOpensFuelShop_ElseSpendsSavesAndLoadsTheMap()
 	{
-		S.GameType = GameType.Career;
-		S.currentCareerEvent = 5;
-		S.GameMode = GameMode.ABRace;
 		for (int i = 0; i < 10; i++) P.DecreaseFuel();
-		Run("click MenuLogic MenuLogic.OnShowMenu Garage", "click MenuLogic Garage.OnStart");
+		Run("click Career Career.OnSelect 2", "click MenuLogic Garage.OnStart");
 		Assert.Same(M.FuelShop, M.CurrentMenu);
 		P.IncreseFuel(1);
 		Run("click MenuLogic Garage.OnStart", "wait 1");
-		Assert.Equal("RedRock3", G.referenceTerrain.name);
+		Assert.Equal("SandDunes", G.referenceTerrain.name);
+		Assert.Equal(GameMode.Jam, G.GameMode);
+		Assert.Equal(6, G.vehicles.Count);
 		Assert.Equal(0, ProtectedPlayerPrefs.GetInt("Fuel", -1));
 		S.GameType = GameType.QUickRace;
 		Restart();

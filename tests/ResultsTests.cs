@@ -91,11 +91,15 @@ public class ResultsTests : GameTest
 	[Fact]
 	public void Job27_BackToMenu_ThroughLoadingScene_CreditsAfterTheLastCareerEvent()
 	{
-		for (int i = 0; i < 5; i++) P.SetRewardForCareerEvent(i, 1);
-		WinCareerEvent(5);
+		for (int i = 0; i < 4; i++) P.SetRewardForCareerEvent(i, 1);
+		Run("click Career Career.OnSelect 4", "click MenuLogic Garage.OnStart", "wait 1", "click GameLogic GameLogic.BackFromItemShop");
+		Assert.True(Drive(Ended, 90));
 		Run("click GameLogic GameLogic.OnMenu", "wait 1");
-		Assert.NotNull(M);
 		Assert.False(S.loadmenu);
 		Assert.Same(M.CreditsMenu, M.CurrentMenu);
+		Run("click Career Career.OnSelect 0", "click MenuLogic Garage.OnStart", "wait 1", "click GameLogic GameLogic.OnMenu", "wait 1");
+		Assert.Same(M.CarrerMenu, M.CurrentMenu);
+		Run("set GameSettings GameSettings.GameType QUickRace", "click MenuLogic Garage.OnStart", "wait 1", "click GameLogic GameLogic.OnMenu", "wait 1");
+		Assert.Same(M.QuickRaceMenu, M.CurrentMenu);
 	}
 }
