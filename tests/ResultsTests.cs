@@ -95,6 +95,7 @@ public class ResultsTests : GameTest
 		Run("click Career Career.OnSelect 4", "click MenuLogic Garage.OnStart", "wait 1", "click GameLogic GameLogic.BackFromItemShop");
 		Assert.True(Drive(Ended, 90));
 		Run("click GameLogic GameLogic.OnMenu", "wait 1");
+		Assert.NotNull(M);
 		Assert.False(S.loadmenu);
 		Assert.Same(M.CreditsMenu, M.CurrentMenu);
 		Run("click Career Career.OnSelect 0", "click MenuLogic Garage.OnStart", "wait 1", "click GameLogic GameLogic.OnMenu", "wait 1");
