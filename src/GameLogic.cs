@@ -463,7 +463,7 @@ public class GameLogic : MonoBehaviour
                 if (finished[i].Equals(playerVehicle))
                 {
                     myPosition = i + 1;
-                    if (GameSettings.Instance.NumberOfDrivers > 1)
+                    if (i == 0 && GameSettings.Instance.NumberOfDrivers > 1)
                     {
                         PlayerProfile.Instance.RacesWon += 1;
                     }
@@ -518,7 +518,7 @@ public class GameLogic : MonoBehaviour
                 if (finished[i].Equals(playerVehicle))
                 {
                     myPosition = i + 1;
-                    if (GameSettings.Instance.NumberOfDrivers > 1)
+                    if (i == 0 && GameSettings.Instance.NumberOfDrivers > 1)
                     {
                         PlayerProfile.Instance.RacesWon += 1;
                     }
@@ -630,7 +630,7 @@ public class GameLogic : MonoBehaviour
                 resultsPositionLabels[i].SetValues(keys[i].Key.identifier, place, keys[i].Key.carName, (i + 1) + ".", (3-i)<0?0:3 - i, keys[i].Key.Equals(playerVehicle), GameSettings.Instance.GameType == GameType.Career);
                 if (keys[i].Key.Equals(playerVehicle))
                 {
-                    if (GameSettings.Instance.NumberOfDrivers > 1)
+                    if (i == 0 && GameSettings.Instance.NumberOfDrivers > 1)
                     {
                         PlayerProfile.Instance.RacesWon += 1;
                     }
@@ -975,11 +975,13 @@ public class GameLogic : MonoBehaviour
         else if (countDown <= 1.0f)
         {
             if (Mathf.FloorToInt(countdownlastnumber) != 0)
+            {
                 Voices.PlayEvent(eVoices.Go);
+                CountDownPanel.GetComponent<Animator>().SetTrigger("fadeoutstart");
+                gameState = GameState.Racing;
+                GameStateChanged();
+            }
             countdownlastnumber = Mathf.FloorToInt(countDown);
-            CountDownPanel.GetComponent<Animator>().SetTrigger("fadeoutstart");
-            gameState = GameState.Racing;
-			GameStateChanged();
 
             CompassPanel.gameObject.SetActive(gameMode != GameMode.Freeride);
             PositionsLabel.gameObject.SetActive(gameMode != GameMode.Freeride);
@@ -1886,7 +1888,7 @@ public class GameLogic : MonoBehaviour
                     
                 }
 
-                Positions = Positions_temp;
+                Positions = new List<KeyValuePair<Driver, float>>(Positions_temp);
             
             
             }

@@ -15,6 +15,14 @@ public class ModeTests : GameTest
 		Assert.True(G.vehicles[0].KnockedOut);
 		Run("wait 4");
 		Assert.Equal(new[] { "Player", "WINNER", "KO" }, new[] { Text("ResultsPanel/Row1/Name"), Text("ResultsPanel/Row1/Score"), Text("ResultsPanel/Row2/Score") });
+		Assert.Equal(1, P.RacesWon);
+		Race(GameMode.Knockout, 2);
+		EngineHost.SetAxis("Vertical", -1);
+		Assert.True(Until(() => G.vehicles[0].currentLap == 2, 90));
+		EngineHost.SetAxis("Vertical", 0);
+		Assert.True(Drive(Ended));
+		Assert.True(G.PlayerVehicle.KnockedOut);
+		Assert.Equal(1, P.RacesWon);
 	}
 
 	[Fact]
@@ -46,6 +54,7 @@ public class ModeTests : GameTest
 		Assert.True(Drive(Ended, 120));
 		Run("wait 4");
 		Assert.True(Row1Score() >= 5);
+		Assert.Equal(G.vehicles.Count, G.Positions.Count);
 	}
 
 	[Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Protection;
+using UnityEngine;
 using Xunit;
 
 // Jobs 22-24, 26 and 27: results, rewards, restart and the way back to the menu.
@@ -36,6 +37,14 @@ public class ResultsTests : GameTest
 		Assert.Equal("Hawaii", G.RewardText.text);
 		Run("click GameLogic GameLogic.OnRewardNextButton", "wait 0.6");
 		Assert.False(Active("RewardPanel"));
+		S.GameType = GameType.QUickRace;
+		S.laps = 1;
+		Race(GameMode.Race, 2);
+		EngineHost.SetAxis("Vertical", -1);
+		Assert.True(Until(() => !G.vehicles[0].isRacing, 90));
+		EngineHost.SetAxis("Vertical", 0);
+		Assert.True(Drive(Ended, 90));
+		Assert.Equal(1, P.RacesWon);
 	}
 
 	[Fact]
