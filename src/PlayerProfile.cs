@@ -417,6 +417,9 @@ public class PlayerProfile : MonoBehaviour
 		ItemCollectorCount = ProtectedPlayerPrefs.GetInt ("ItemCollectorCount", 0);
 		ItemJamCount = ProtectedPlayerPrefs.GetInt ("ItemJamCount", 0);
 		ItemRaceCount = ProtectedPlayerPrefs.GetInt ("ItemRaceCount", 0);
+		_racesWon = ProtectedPlayerPrefs.GetInt ("RacesWon", 0);
+		_gatesCollected = ProtectedPlayerPrefs.GetInt ("GatesCollected", 0);
+		_pinsCollected = ProtectedPlayerPrefs.GetInt ("PinsCollected", 0);
 
 		_Fuel = ProtectedPlayerPrefs.GetInt("Fuel", MAX_FUEL);
 
@@ -493,7 +496,7 @@ public class PlayerProfile : MonoBehaviour
 		string[] paintIndexStrings;
 		
 		int[] paintIndexs = new int[6];
-		if (!ProtectedPlayerPrefs.HasKey("ShowADS")) {
+		if (!ProtectedPlayerPrefs.HasKey("lastPainted")) {
 			paintIndexStrings = PlayerPrefs.GetString("lastPainted", "0,0,0,0,0,0").Split(","[0]);
 		}else{
 			paintIndexStrings = ProtectedPlayerPrefs.GetString("lastPainted", "0,0,0,0,0,0").Split(","[0]);
@@ -534,6 +537,9 @@ public class PlayerProfile : MonoBehaviour
 		ProtectedPlayerPrefs.SetInt("ItemCollectorCount", ItemCollectorCount);
 		ProtectedPlayerPrefs.SetInt("ItemJamCount", ItemJamCount);
 		ProtectedPlayerPrefs.SetInt("ItemRaceCount", ItemRaceCount);
+		ProtectedPlayerPrefs.SetInt("RacesWon", _racesWon);
+		ProtectedPlayerPrefs.SetInt("GatesCollected", _gatesCollected);
+		ProtectedPlayerPrefs.SetInt("PinsCollected", _pinsCollected);
 
 		string fuelTimes = string.Empty;
 		for(int i = 0; i < FuelReloadTimes.Count; i++) {

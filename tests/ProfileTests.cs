@@ -22,10 +22,13 @@ public class ProfileTests : GameTest
 		P.MetricSystem = false;
 		P.MusicVolume = 0.3f;
 		P.LastPainted[0] = 1;
+		P.RacesWon = 3;
+		P.GatesCollected = 12;
+		P.PinsCollected = 7;
 		P.Save();
 		Restart();
-		Assert.Equal(new object[] { 777, 9, 4, true, 2, false, 0.3f, 1 },
-			new object[] { (int)P.Coins, (int)P.Fuel, (int)P.ItemJamCount, P.UnlockedContent.Contains("Hawaii"), P.GetRewardForCareerEvent(0), P.MetricSystem, P.MusicVolume, P.LastPainted[0] });
+		Assert.Equal(new object[] { 777, 9, 4, true, 2, false, 0.3f, 1, 3, 12, 7 },
+			new object[] { (int)P.Coins, (int)P.Fuel, (int)P.ItemJamCount, P.UnlockedContent.Contains("Hawaii"), P.GetRewardForCareerEvent(0), P.MetricSystem, P.MusicVolume, P.LastPainted[0], P.RacesWon, P.GatesCollected, P.PinsCollected });
 		Assert.Equal("22 MPH", P.GetSpeed(10));
 		Assert.Equal("328ft", P.GetDistance(100));
 		P.ResetControls();
