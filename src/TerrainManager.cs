@@ -96,7 +96,7 @@ public class TerrainManager : MonoBehaviour
 		
 		Mesh newMesh 				= new Mesh();
 		newMesh.vertices 			= vertices;
-		fromMesh.bindposes.CopyTo(newMesh.bindposes, 0);
+		newMesh.bindposes			= fromMesh.bindposes;
         if (boneWeights != null)  newMesh.boneWeights 	= boneWeights;
 		if (colors != null)		  newMesh.colors 		= colors;
 		if (colors32 != null)	  newMesh.colors32  	= colors32;
@@ -282,7 +282,7 @@ public class TerrainManager : MonoBehaviour
 					renderer.receiveShadows				= false;
 					
 					Material[] mats						= terrainData.treePrototypes[prefabIndex].prefab.renderer.sharedMaterials;
-					renderer.materials					= new Material[mats.Length];
+					renderer.materials					= mats;
 
 					for (int k = 0; k < mats.Length; k++) {						
 						Texture texture				= mats[k].GetTexture("_MainTex");
@@ -309,7 +309,7 @@ public class TerrainManager : MonoBehaviour
 						CapsuleCollider capsuleCollider	= terrainData.treePrototypes[prefabIndex2].prefab.GetComponent<CapsuleCollider>();
 						
 						List<Matrix4x4> instances = null;
-						if(capsuleCollider && slices[i].trees.TryGetValue(prefabIndex2, out instances))
+						if(capsuleCollider && prefabIndex2 == prefabIndex && slices[i].trees.TryGetValue(prefabIndex2, out instances))
 						{
 							foreach (Matrix4x4 m4 in instances) {
 								GameObject capsule					= new GameObject();
@@ -399,7 +399,7 @@ public class TerrainManager : MonoBehaviour
 			        	
 				    	myMR.material.SetTexture(splat, texture);
 				    	myMR.material.SetTextureOffset(splat, textureOffset);
-				    	myMR.material.SetTextureScale(splat, new Vector2(referenceSize.x / textureScale.x, referenceSize.x / textureScale.y));
+				    	myMR.material.SetTextureScale(splat, new Vector2(referenceSize.x / textureScale.x, referenceSize.y / textureScale.y));
 			    	}
 			    	
 			    	myMR.material.SetTexture("_Control", GetTerrainAlphaTexture());
@@ -462,7 +462,7 @@ public class TerrainManager : MonoBehaviour
 			        for (int i = 0; i < excluded.Length; i++) {
 				        Transform t = newterrain.transform.Find(excluded[i]);
 				        if (t) {
-			    			transform.parent = null;
+			    			t.parent = null;
 				        	GameObject.DestroyImmediate(t.gameObject);
 				    	}
 			    	}

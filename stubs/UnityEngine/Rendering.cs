@@ -75,7 +75,7 @@ namespace UnityEngine
 				if (!m_Instanced)
 				{
 					for (int i = 0; i < m_Materials.Length; i++)
-						m_Materials[i] = m_Materials[i] != null ? new Material(m_Materials[i]) : new Material(Shader.Find("Standard"));
+						if (m_Materials[i] != null) m_Materials[i] = new Material(m_Materials[i]);
 					m_Instanced = true;
 				}
 				return (Material[])m_Materials.Clone();
