@@ -43,7 +43,7 @@ public class AmbientSondEmitter : MonoBehaviour
 
     void InitSounds()
     {
-        if (FMOD_event != string.Empty && FMOD_event_parameter != string.Empty)
+        if (FMOD_event != string.Empty)
         {
             if (AmbientEvent == null)
             {

@@ -159,7 +159,7 @@ public class Garage : MonoBehaviour
 			{
 				for (int i = 0; i < renderers.Length; ++i)
 				{
-					Material[] mats = renderers[i].materials;
+					Material[] mats = renderers[i].sharedMaterials;
 					for (int j = 0; j < mats.Length; ++j)
 					{
 						if ( mats[j].HasProperty("_CarCube") )

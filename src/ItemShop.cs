@@ -341,14 +341,14 @@ public class ItemShop : MonoBehaviour
                     GameSettings.Instance.UsedGameItems &= ~GameItems.EnginePerformance;
                     PlayerProfile.Instance.ItemPerformanceCount += 1;
 
-                    var powertrain = GameLogic.Instance.PlayerVehicle.GetComponent(typeof(Powertrain)) as Powertrain;
+                    var powertrain = GameLogic.Instance != null ? GameLogic.Instance.PlayerVehicle.GetComponent(typeof(Powertrain)) as Powertrain : null;
                 }
                 else
                 {
                     GameSettings.Instance.UsedGameItems |= GameItems.EnginePerformance;
                     PlayerProfile.Instance.ItemPerformanceCount -= 1;
 
-                    var powertrain = GameLogic.Instance.PlayerVehicle.GetComponent(typeof(Powertrain)) as Powertrain;
+                    var powertrain = GameLogic.Instance != null ? GameLogic.Instance.PlayerVehicle.GetComponent(typeof(Powertrain)) as Powertrain : null;
                 }
                 break;
             case GameItems.RaceFirstPosition: 

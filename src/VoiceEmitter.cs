@@ -34,6 +34,12 @@ public class VoiceEmitter : MonoBehaviour
         }
 	}
 	
+	void OnDestroy()
+	{
+		if(GUIEvent != null)
+            GUIEvent.release();
+	}
+
 	void Update()
     {
         if( GUIEvent != null )
