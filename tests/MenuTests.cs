@@ -4,13 +4,13 @@ using Protection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1-9, 12 and 33: the menu scene.
+// The menu scene.
 public class MenuTests : GameTest
 {
 	static Garage Garage { get { return M.GetComponent<Garage>(); } }
 
 	[Fact]
-	public void Job01_Start_LanguageScreenFirst_ThenSavedLanguageDailyRewardAndNextBackground()
+	public void Start_LanguageScreenFirst_ThenSavedLanguageDailyRewardAndNextBackground()
 	{
 		NewProfile();
 		Assert.Equal(InAppManagerState.Ready_W_SKU, InAppManager.Instance.State);
@@ -28,7 +28,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job02_MenuNavigation_ScreensStack_EscapeGoesBackAndQuitsFromMain()
+	public void MenuNavigation_ScreensStack_EscapeGoesBackAndQuitsFromMain()
 	{
 		Run("click MenuLogic MenuLogic.OnShowMenu Options", "click MenuLogic MenuLogic.OnShowMenu Garage");
 		Assert.True(Active("Garage"));
@@ -44,7 +44,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job03_Language_SwitchTranslatesOnTheSpot_AndTheChoiceIsSaved()
+	public void Language_SwitchTranslatesOnTheSpot_AndTheChoiceIsSaved()
 	{
 		Run("click MenuLogic MenuLogic.OnShowMenu LanguageSelector", "click LanguageSelector LanguageSelector.SwitchLanguage 1");
 		Assert.Equal("NYELV", Text("LanguageSelector/mm.title.language"));
@@ -55,7 +55,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job04_DailyReward_TodayAndNextThree_ClaimAddsSavesAndGoesBack()
+	public void DailyReward_TodayAndNextThree_ClaimAddsSavesAndGoesBack()
 	{
 		ProtectedPlayerPrefs.SetInt("Day", -1);
 		Restart();
@@ -72,7 +72,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job05_Garage_CarsWrap_LockedCarShowsPrice_LockedPaintShownNotRemembered()
+	public void Garage_CarsWrap_LockedCarShowsPrice_LockedPaintShownNotRemembered()
 	{
 		Run("click MenuLogic MenuLogic.OnShowMenu Garage", "click MenuLogic Garage.OnChangeCar 1");
 		Assert.Equal("Buggy", Garage.TopLabel.text);
@@ -88,7 +88,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job06_GaragePurchase_DialogThenOkPaysUnlocksAndLogs()
+	public void GaragePurchase_DialogThenOkPaysUnlocksAndLogs()
 	{
 		P.Coins = 6000;
 		Run("click MenuLogic MenuLogic.OnShowMenu Garage", "click MenuLogic Garage.OnChangeCar 1", "click MenuLogic Garage.OnBuyCar");
@@ -104,7 +104,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job07_StartRace_CareerWithoutFuelOpensFuelShop_ElseSpendsSavesAndLoadsTheMap()
+	public void StartRace_CareerWithoutFuelOpensFuelShop_ElseSpendsSavesAndLoadsTheMap()
 	{
 		for (int i = 0; i < 10; i++) P.DecreaseFuel();
 		Run("click Career Career.OnSelect 2", "click MenuLogic Garage.OnStart");
@@ -124,7 +124,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job08_MoreGames_DialogWhenThePanelCannotShow()
+	public void MoreGames_DialogWhenThePanelCannotShow()
 	{
 		Run("click MenuLogic MenuLogic.OnGetMore", "wait 0.2");
 		Assert.True(Active("DialogPanel"));
@@ -132,7 +132,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job09_Header_CoinsFuelCountdownAndItsButtons()
+	public void Header_CoinsFuelCountdownAndItsButtons()
 	{
 		P.Coins = 1234;
 		P.DecreaseFuel();
@@ -150,7 +150,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job12_Ads_InterstitialAndRewardedVideoLoadAndShow()
+	public void Ads_InterstitialAndRewardedVideoLoadAndShow()
 	{
 		List<string> answers = new List<string>();
 		AdvertManager ads = AdvertManager.Instance;
@@ -162,7 +162,7 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void Job33_Analytics_MoreGamesPurchasesAndCareerStartLoggedThroughOneFlurry()
+	public void Analytics_MoreGamesPurchasesAndCareerStartLoggedThroughOneFlurry()
 	{
 		Assert.Contains("Flurry event: Show More Games", Run("click MenuLogic MenuLogic.OnGetMore", "wait 0.2"));
 		P.Coins = 1000;

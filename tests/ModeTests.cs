@@ -2,13 +2,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 17-21, result ties and spline travel: the game modes.
+// The game modes, result ties and spline travel.
 public class ModeTests : GameTest
 {
 	static int Row1Score() { return int.Parse(Text("ResultsPanel/Row1/Score")); }
 
 	[Fact]
-	public void Job17_Knockout_TheLastOfALapIsOut_WinnerAndKoInResults()
+	public void Knockout_TheLastOfALapIsOut_WinnerAndKoInResults()
 	{
 		Race(GameMode.Knockout, 2);
 		Assert.True(Drive(Ended));
@@ -26,7 +26,7 @@ public class ModeTests : GameTest
 	}
 
 	[Fact]
-	public void Job18_AToB_PercentageOfTheWay_FinishAndResults()
+	public void AToB_PercentageOfTheWay_FinishAndResults()
 	{
 		Race(GameMode.ABRace, 2);
 		Until(Racing, 5);
@@ -40,7 +40,7 @@ public class ModeTests : GameTest
 	}
 
 	[Fact]
-	public void Job19_Jam_GatesScore_LuckyGatesCountTwice_FirstToTheTargetWins()
+	public void Jam_GatesScore_LuckyGatesCountTwice_FirstToTheTargetWins()
 	{
 		P.ItemJamCount = 1;
 		Race(GameMode.Jam, 2, 2);
@@ -58,7 +58,7 @@ public class ModeTests : GameTest
 	}
 
 	[Fact]
-	public void Job20_Collector_PickupsScore_MagnetPullsThem_FirstToTheTargetWins()
+	public void Collector_PickupsScore_MagnetPullsThem_FirstToTheTargetWins()
 	{
 		P.ItemCollectorCount = 1;
 		Race(GameMode.Collector, 2, 3);
@@ -77,7 +77,7 @@ public class ModeTests : GameTest
 	}
 
 	[Fact]
-	public void Job21_Freeride_NoScoreNoEnd_CompassPointsAtTheNextSpot()
+	public void Freeride_NoScoreNoEnd_CompassPointsAtTheNextSpot()
 	{
 		Race(GameMode.Freeride, 1);
 		Until(Racing, 5);

@@ -7,12 +7,12 @@ using Protection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 10 and 11, and the rules of the profile: fuel, protected prefs, career stars and unlocks, purchases,
-// daily rewards and billing.
+// The profile and in-app purchases, and the rules of the profile: fuel, protected prefs, career stars and unlocks,
+// purchases, daily rewards and billing.
 public class ProfileTests : GameTest
 {
 	[Fact]
-	public void Job10_Profile_RestartKeepsEverything_UnitsFollowTheChoice_ResetControls()
+	public void Profile_RestartKeepsEverything_UnitsFollowTheChoice_ResetControls()
 	{
 		P.Coins = 777;
 		P.DecreaseFuel();
@@ -39,7 +39,7 @@ public class ProfileTests : GameTest
 	}
 
 	[Fact]
-	public void Job11_InAppPurchase_InitThenPaidPurchaseAndConsume()
+	public void InAppPurchase_InitThenPaidPurchaseAndConsume()
 	{
 		InAppManager iap = InAppManager.Instance;
 		Assert.Equal(InAppManagerState.Ready_W_SKU, iap.State);

@@ -4,13 +4,13 @@ using FMOD.Studio;
 using UnityEngine;
 using Xunit;
 
-// Jobs 13-16, 25 and 28-32: the race scene.
+// The race scene.
 public class RaceTests : GameTest
 {
 	static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0, v.z); }
 
 	[Fact]
-	public void Job13_RaceStart_QualityTilesVehiclesSpawnPointsModeAndCountdown()
+	public void RaceStart_QualityTilesVehiclesSpawnPointsModeAndCountdown()
 	{
 		PlayerPrefs.SetInt("Quality", (int)QualityGame.Low);
 		Restart();
@@ -40,7 +40,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void Job14_ItemShop_BuyOneOrTen_CashPanelWhenShort_UseReturn_LeaveAppliesEngineAndCountsDown()
+	public void ItemShop_BuyOneOrTen_CashPanelWhenShort_UseReturn_LeaveAppliesEngineAndCountsDown()
 	{
 		P.Coins = 2000;
 		Race(GameMode.Race, 2, 0);
@@ -64,7 +64,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void Job15_Countdown_ThreeTwoOneGoWithVoices_ThenTheRaceHud()
+	public void Countdown_ThreeTwoOneGoWithVoices_ThenTheRaceHud()
 	{
 		Race(GameMode.Race);
 		List<string> shown = new List<string>();
@@ -80,7 +80,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void Job16_Race_WrongCheckpoint_CheckpointsInOrder_LapsGapsFinishAndResults()
+	public void Race_WrongCheckpoint_CheckpointsInOrder_LapsGapsFinishAndResults()
 	{
 		S.laps = 2;
 		Race(GameMode.Race, 3);
@@ -105,7 +105,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void Job25_PauseAndResume_ButtonEscapeAndLosingFocus()
+	public void PauseAndResume_ButtonEscapeAndLosingFocus()
 	{
 		Race(GameMode.Race);
 		Until(Racing, 5);
@@ -127,7 +127,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void Job28_Camera_TheButtonCyclesThreeCameras()
+	public void Camera_TheButtonCyclesThreeCameras()
 	{
 		Race(GameMode.Race, 1);
 		Until(Racing, 5);
@@ -143,7 +143,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void Job29_RacePanels_CashAndFuelPanelsOpenAndClose_EscapeClosesThem()
+	public void RacePanels_CashAndFuelPanelsOpenAndClose_EscapeClosesThem()
 	{
 		Race(GameMode.Race, 2, 0);
 		Run("click Header Header.OnShop");
@@ -163,7 +163,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void Job30_Rescue_ButtonPutsTheCarOnTheRoadFacingItsCheckpoint_StuckOpponentRescuesItself()
+	public void Rescue_ButtonPutsTheCarOnTheRoadFacingItsCheckpoint_StuckOpponentRescuesItself()
 	{
 		Race(GameMode.Race);
 		Until(Racing, 5);
@@ -180,7 +180,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void Job31_CatchUp_OpponentsLevelsFollowTheirGapToThePlayer()
+	public void CatchUp_OpponentsLevelsFollowTheirGapToThePlayer()
 	{
 		Race(GameMode.Race, 3);
 		Until(Racing, 5);
@@ -195,7 +195,7 @@ public class RaceTests : GameTest
 	}
 
 	[Fact]
-	public void Job32_SoundAndScenery_MusicAmbientFadeGuiSoundTurbineAndLookAtCamera()
+	public void SoundAndScenery_MusicAmbientFadeGuiSoundTurbineAndLookAtCamera()
 	{
 		Race(GameMode.Race, 1);
 		EventInstance music = StudioSystem.Events.Last(e => e.path.StartsWith("event:/Music/"));

@@ -5,7 +5,7 @@ using Protection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 22-24, 26 and 27: results, rewards, restart and the way back to the menu.
+// Results, rewards, restart and the way back to the menu.
 public class ResultsTests : GameTest
 {
 	// The player wins the career event against one opponent; returns the voices until the results show.
@@ -23,7 +23,7 @@ public class ResultsTests : GameTest
 	}
 
 	[Fact]
-	public void Job22_Results_TableStarsVoicesCareerCoinsStarsUnlocksMapRewardAndCounters()
+	public void Results_TableStarsVoicesCareerCoinsStarsUnlocksMapRewardAndCounters()
 	{
 		List<eVoices> voices = WinCareerEvent(0);
 		string log = Run("");
@@ -48,7 +48,7 @@ public class ResultsTests : GameTest
 	}
 
 	[Fact]
-	public void Job23_DoubleReward_ARewardedVideoDoublesTheCareerCoins()
+	public void DoubleReward_ARewardedVideoDoublesTheCareerCoins()
 	{
 		WinCareerEvent(0);
 		Assert.True(G.ResultsCareerRewardDoubler.gameObject.activeSelf);
@@ -60,7 +60,7 @@ public class ResultsTests : GameTest
 	}
 
 	[Fact]
-	public void Job24_RewardCards_APodiumCardGivesItsItem_ThenTheResults()
+	public void RewardCards_APodiumCardGivesItsItem_ThenTheResults()
 	{
 		WinCareerEvent(0);
 		Run("click GameLogic GameLogic.OnRewardNextButton", "wait 0.6");
@@ -78,7 +78,7 @@ public class ResultsTests : GameTest
 	}
 
 	[Fact]
-	public void Job26_Restart_QuickRaceFree_CareerCostsFuel_FuelPanelWithoutIt()
+	public void Restart_QuickRaceFree_CareerCostsFuel_FuelPanelWithoutIt()
 	{
 		Race(GameMode.Race);
 		Until(Racing, 5);
@@ -98,7 +98,7 @@ public class ResultsTests : GameTest
 	}
 
 	[Fact]
-	public void Job27_BackToMenu_ThroughLoadingScene_CreditsAfterTheLastCareerEvent()
+	public void BackToMenu_ThroughLoadingScene_CreditsAfterTheLastCareerEvent()
 	{
 		for (int i = 0; i < 4; i++) P.SetRewardForCareerEvent(i, 1);
 		Run("click Career Career.OnSelect 4", "click MenuLogic Garage.OnStart", "wait 1", "click GameLogic GameLogic.BackFromItemShop");
