@@ -115,23 +115,19 @@ public class DailyRewards : MonoBehaviour
         switch( this.items[ TodayItemIndex].type)
         {
             case GameItems.EnginePerformance:
-                PlayerProfile.Instance.ItemPerformanceCount = 
-                        (Protection.ProtectedInt)( (int)PlayerProfile.Instance.ItemPerformanceCount + items[ TodayItemIndex].quantity * TodayMultiplier);
+                PlayerProfile.Instance.ItemPerformanceCount += items[ TodayItemIndex].quantity * TodayMultiplier;
                 break;
             
             case GameItems.RaceFirstPosition:
-                PlayerProfile.Instance.ItemRaceCount = 
-                        (Protection.ProtectedInt)( (int)PlayerProfile.Instance.ItemRaceCount + items[ TodayItemIndex].quantity * TodayMultiplier);
+                PlayerProfile.Instance.ItemRaceCount += items[ TodayItemIndex].quantity * TodayMultiplier;
                 break;
                                 
             case GameItems.CollectorMagnet:
-                PlayerProfile.Instance.ItemCollectorCount = 
-                        (Protection.ProtectedInt)( (int)PlayerProfile.Instance.ItemCollectorCount + items[ TodayItemIndex].quantity * TodayMultiplier);                
+                PlayerProfile.Instance.ItemCollectorCount += items[ TodayItemIndex].quantity * TodayMultiplier;
                 break;
                 
             case GameItems.JamLuckyGates:
-                PlayerProfile.Instance.ItemJamCount = 
-                        (Protection.ProtectedInt)( (int)PlayerProfile.Instance.ItemJamCount + items[ TodayItemIndex].quantity * TodayMultiplier);
+                PlayerProfile.Instance.ItemJamCount += items[ TodayItemIndex].quantity * TodayMultiplier;
                 break;
                 
             case GameItems.Fuel:
@@ -140,8 +136,7 @@ public class DailyRewards : MonoBehaviour
                 break;
                 
             case GameItems.Coins:
-                PlayerProfile.Instance.Coins = 
-                        (Protection.ProtectedInt)( (int)PlayerProfile.Instance.Coins + items[ TodayItemIndex].quantity * TodayMultiplier);
+                PlayerProfile.Instance.Coins += items[ TodayItemIndex].quantity * TodayMultiplier;
                 break;
         }
         PlayerProfile.Instance.Save();

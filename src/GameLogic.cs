@@ -348,8 +348,8 @@ public class GameLogic : MonoBehaviour
         
         CompassTargetIndicator = GUIArrowTarget.GetComponent<SpriteRenderer>();
         
-        CompasstargetSpriteArrow = gameMode == GameMode.Collector ? (Sprite)Resources.Load<Sprite>("compass_icon_geoarrow") : (Sprite)Resources.Load<Sprite>("compass_icon_gatearrow");
-        CompasstargetSprite =  gameMode == GameMode.Collector ? (Sprite)Resources.Load<Sprite>("compass_icon_geo") : (Sprite)Resources.Load<Sprite>("compass_icon_gate");
+        CompasstargetSpriteArrow = gameMode == GameMode.Collector ? Resources.Load<Sprite>("compass_icon_geoarrow") : Resources.Load<Sprite>("compass_icon_gatearrow");
+        CompasstargetSprite =  gameMode == GameMode.Collector ? Resources.Load<Sprite>("compass_icon_geo") : Resources.Load<Sprite>("compass_icon_gate");
         
         CompassTargetIndicator.sprite = CompasstargetSprite;
 
@@ -431,8 +431,7 @@ public class GameLogic : MonoBehaviour
                 {
                     if (!keys[i].Key.Equals(playerVehicle))
                     {
-                        float tstimee = playerVehicle.time  * ((1 + playerVehicle.DistanceTraveled) - keys[i].Key.DistanceTraveled)  ;
-                        keys[i].Key.time = tstimee;
+                        keys[i].Key.time = playerVehicle.time * ((1 + playerVehicle.DistanceTraveled) - keys[i].Key.DistanceTraveled);
                     }
                 }
                 
@@ -488,8 +487,7 @@ public class GameLogic : MonoBehaviour
                 {
                     if (!keys[i].Key.Equals(playerVehicle))
                     {
-                        float tstimee = playerVehicle.time * ((1 + playerVehicle.DistanceTraveled) - keys[i].Key.DistanceTraveled);
-                        keys[i].Key.time = tstimee;
+                        keys[i].Key.time = playerVehicle.time * ((1 + playerVehicle.DistanceTraveled) - keys[i].Key.DistanceTraveled);
                     }
                 }
 
@@ -544,7 +542,6 @@ public class GameLogic : MonoBehaviour
             List<KeyValuePair<Driver, int>> tempsublist = new List<KeyValuePair<Driver, int>>();
             List<KeyValuePair<Driver, int>> tempList = new List<KeyValuePair<Driver, int>>();
             
-            int temp = 1;
             int j = 0;
             while (j < keys.Count)
             {
@@ -553,7 +550,6 @@ public class GameLogic : MonoBehaviour
                 tempsublist.Clear();
                 for (int i = j; i < keys.Count; i++)
                 {
-                    temp += i;
                     if (keys[i].Key.Score == lastscore)
                     {
                         tempsublist.Add(keys[i]);
@@ -1122,18 +1118,12 @@ public class GameLogic : MonoBehaviour
 
     private void CreateTerrain()
     {
-        List<string> tempGameModes = new List<string>();
-        foreach (string gm in Enum.GetNames(typeof(GameMode)))
-        {
-            tempGameModes.Add(gm);
-        }
-
         terrainManager = gameObject.GetComponent<TerrainManager>();
         if (terrainManager == null)
         {
             terrainManager = gameObject.AddComponent<TerrainManager>();
         }
-        terrainManager.CreateTerrain(referenceTerrain, tempGameModes.ToArray(), GameSettings.Instance.TerrainQuality);
+        terrainManager.CreateTerrain(referenceTerrain, Enum.GetNames(typeof(GameMode)), GameSettings.Instance.TerrainQuality);
     }
 	
     private void CreateVehicles()
@@ -1153,7 +1143,6 @@ public class GameLogic : MonoBehaviour
         int change = 1;
         if (GameSettings.Instance.GameType == GameType.Career)
         {
-            CareerSettings levels = CareerSettings.Instance;
             CurrentCareerEvent = CareerSettings.Instance.Career[GameSettings.Instance.currentCareerEvent];
 
 			for (int i = 0; i < GameSettings.Instance.NumberOfDrivers - 1; i++) 
@@ -1322,7 +1311,7 @@ public class GameLogic : MonoBehaviour
         }
         Vector3 terrmanagerposition = terrainManager.GetPlayerArea().transform.position;
         Vector3 v3 = terrmanagerposition - referenceTerrain.transform.position;
-        bool fp = (GameSettings.Instance.UsedGameItems & GameItems.RaceFirstPosition) == GameItems.RaceFirstPosition ? true : false;
+        bool fp = (GameSettings.Instance.UsedGameItems & GameItems.RaceFirstPosition) == GameItems.RaceFirstPosition;
         int vsize = vehicles.Count;
         for (int i = 0; i < vsize; i++)
         {
@@ -1340,7 +1329,6 @@ public class GameLogic : MonoBehaviour
 
     private void CreateCarrierGameMode()
     {
-        CareerSettings levels = CareerSettings.Instance;
         CurrentCareerEvent = CareerSettings.Instance.Career[GameSettings.Instance.currentCareerEvent];
         switch (gameMode)
         {
@@ -1855,7 +1843,6 @@ public class GameLogic : MonoBehaviour
                 int lastscore = 0;
                 Positions_temp.Clear();
                 Positions_sublist.Clear();
-                int temp = 1;
                 int j = 0;
                 while (j < Positions.Count)
                 {
@@ -1864,7 +1851,6 @@ public class GameLogic : MonoBehaviour
                     Positions_sublist.Clear();
                     for (int i = j; i < Positions.Count; i++)
                     {
-                        temp += i;
                         if (Positions[i].Key.Score == lastscore)
                         {
                             Positions_sublist.Add(Positions[i]);
@@ -1985,7 +1971,7 @@ public class GameLogic : MonoBehaviour
 	{
         if (carCamera != null)
         {
-            carCamera.Type = (int)carCamera.Type + 1 > 2 ? 0 : carCamera.Type + 1 ;
+            carCamera.Type = carCamera.Type + 1 > CarCamera.CameraType.Inside ? CarCamera.CameraType.Chase : carCamera.Type + 1 ;
         }
 	}
 

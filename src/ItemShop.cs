@@ -340,15 +340,11 @@ public class ItemShop : MonoBehaviour
                 {
                     GameSettings.Instance.UsedGameItems &= ~GameItems.EnginePerformance;
                     PlayerProfile.Instance.ItemPerformanceCount += 1;
-
-                    var powertrain = GameLogic.Instance != null ? GameLogic.Instance.PlayerVehicle.GetComponent(typeof(Powertrain)) as Powertrain : null;
                 }
                 else
                 {
                     GameSettings.Instance.UsedGameItems |= GameItems.EnginePerformance;
                     PlayerProfile.Instance.ItemPerformanceCount -= 1;
-
-                    var powertrain = GameLogic.Instance != null ? GameLogic.Instance.PlayerVehicle.GetComponent(typeof(Powertrain)) as Powertrain : null;
                 }
                 break;
             case GameItems.RaceFirstPosition: 

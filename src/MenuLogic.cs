@@ -146,8 +146,6 @@ public class MenuLogic : MonoBehaviour
 
 		MainMenu.GetComponent<Animator>().SetTrigger("fadeinstart");
 
-		SoundManager soundmanager = GameObject.Find("soundmanager").GetComponent<SoundManager>();
-
 		if (GameSettings.Instance.lastMenuImage >= BG_Images.Length)
 			GameSettings.Instance.lastMenuImage = 0;
 

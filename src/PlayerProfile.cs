@@ -84,7 +84,7 @@ public class PlayerProfile : MonoBehaviour
 		get {
 			if(_instance == null)
 			{
-				GameObject go = new GameObject("ProfileManager", typeof(PlayerProfile));
+				new GameObject("ProfileManager", typeof(PlayerProfile));
 			}
 			return _instance;
 		}
