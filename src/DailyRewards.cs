@@ -132,7 +132,7 @@ public class DailyRewards : MonoBehaviour
                 
             case GameItems.Fuel:
                 // Fuel takes an unsigned amount, unlike the other rewards.
-                PlayerProfile.Instance.IncreseFuel( (uint)( items[ TodayItemIndex].quantity * TodayMultiplier));
+                PlayerProfile.Instance.IncreaseFuel( (uint)( items[ TodayItemIndex].quantity * TodayMultiplier));
                 break;
                 
             case GameItems.Coins:

@@ -138,7 +138,7 @@ public class Driver : MonoBehaviour
 				GameLogic.Instance.GameMode == GameMode.ABRace ||
 				GameLogic.Instance.GameMode == GameMode.Knockout)
 			{	
-				CalculateDistaceTraveled();
+				CalculateDistanceTraveled();
 			}
         }
     }
@@ -215,7 +215,7 @@ public class Driver : MonoBehaviour
         CarController.force_stop = true;
     }
 	
-	public void CalculateDistaceTraveled()
+	public void CalculateDistanceTraveled()
     {
         if (isRacing)
         {

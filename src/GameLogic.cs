@@ -101,7 +101,7 @@ public class GameLogic : MonoBehaviour
     public Button ResultsCareerRewardDoubler;
     public Button ResultsRestartButton;
     private Animator ResultsCareerRewardTextAnimator;
-    private int CareerRewad = 0;
+    private int CareerReward = 0;
 
     public MenuSound GUISounds;
     public VoiceEmitter Voices;
@@ -338,7 +338,7 @@ public class GameLogic : MonoBehaviour
         
         if (GameSettings.Instance.GameType == GameType.Career)
         {
-            CreateCarrierGameMode();
+            CreateCareerGameMode();
         }
         else
         {
@@ -374,9 +374,9 @@ public class GameLogic : MonoBehaviour
     private void LoadRewardVideo()
     {
         videoLoaded = false;
-        AdvertManager.Instance.LoadRewardVideo((bool succes) =>
+        AdvertManager.Instance.LoadRewardVideo((bool success) =>
         {
-            if (succes) { 
+            if (success) { 
                 videoLoaded = true;
             }
         });
@@ -694,23 +694,23 @@ public class GameLogic : MonoBehaviour
             switch (myPosition)
             {
                 case 1:
-                    CareerRewad = CurrentCareerEvent.Rewards.first;
+                    CareerReward = CurrentCareerEvent.Rewards.first;
                     break;
                 case 2:
-                    CareerRewad = CurrentCareerEvent.Rewards.second;
+                    CareerReward = CurrentCareerEvent.Rewards.second;
                     break;
                 case 3:
-                    CareerRewad = CurrentCareerEvent.Rewards.third;
+                    CareerReward = CurrentCareerEvent.Rewards.third;
                     break;
                 default:
-                    CareerRewad = 0;
+                    CareerReward = 0;
                     break;
             }
 
-            PlayerProfile.Instance.Coins += CareerRewad;
+            PlayerProfile.Instance.Coins += CareerReward;
 
-            ResultsCareerRewardText.text = "$" + CareerRewad;
-            if (CareerRewad > 0 && videoLoaded)
+            ResultsCareerRewardText.text = "$" + CareerReward;
+            if (CareerReward > 0 && videoLoaded)
             {
                 ResultsCareerRewardDoubler.gameObject.SetActive(true);
             }
@@ -794,7 +794,7 @@ public class GameLogic : MonoBehaviour
         }
         PlayerProfile.Instance.Save();
     }
-	void OnDiable() 
+	void OnDisable() 
 	{
 		
 	}
@@ -805,7 +805,7 @@ public class GameLogic : MonoBehaviour
         
         switch (gameState) {
 			case GameState.Starting:
-                CareerRewad = 0;
+                CareerReward = 0;
                 if (DistanceLabel.enabled)
                 {
                     DistanceLabel.enabled = false;
@@ -1137,7 +1137,7 @@ public class GameLogic : MonoBehaviour
             names[random] = temp;
         }
         
-        VehicleInfo playervehicle = GameSettings.Instance.PlayerVehicle;
+        VehicleInfo playerVehicleInfo = GameSettings.Instance.PlayerVehicle;
         int playerPaint = PlayerProfile.Instance.LastPainted[PlayerProfile.Instance.PlayerVehicleIndex];
         
         int change = 1;
@@ -1161,7 +1161,7 @@ public class GameLogic : MonoBehaviour
                 n.GetComponent<Driver>().carName = tempVehicleInfo.Name;
 				TextureChanger texchag = n.GetComponentInChildren<TextureChanger>();
                 int rind = UnityEngine.Random.Range(0, tempVehicleInfo.paints.Length);
-                if (tempVehicleInfo.Id == playervehicle.Id && rind == playerPaint)
+                if (tempVehicleInfo.Id == playerVehicleInfo.Id && rind == playerPaint)
                 {
                     rind += change;
                     change = ~(change - 1);
@@ -1221,7 +1221,7 @@ public class GameLogic : MonoBehaviour
                 else
                 {
                     rind = UnityEngine.Random.Range(0, vehiclei.paints.Length);
-                    if (vehiclei.Id == playervehicle.Id && rind == playerPaint)
+                    if (vehiclei.Id == playerVehicleInfo.Id && rind == playerPaint)
                     {
                         rind += change;
                         change = ~(change - 1);
@@ -1247,12 +1247,12 @@ public class GameLogic : MonoBehaviour
 				UnityEngine.Object.DestroyImmediate(cm.gameObject);
 			}
 		}
-        GameObject gp = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(playervehicle.Id), Vector3.zero, Quaternion.identity);
+        GameObject gp = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(playerVehicleInfo.Id), Vector3.zero, Quaternion.identity);
         playerVehicle = gp.AddComponent<DriverPlayer>() ;
         playerVehicle.name = vehicles.Count.ToString();
         playerVehicle.GetComponent<Driver>().identifier = PlayerProfile.Instance.playerName;
         TextureChanger texchag2 = playerVehicle.GetComponentInChildren<TextureChanger>();
-        texchag2.SetTexture(playervehicle.paints[PlayerProfile.Instance.LastPainted[PlayerProfile.Instance.PlayerVehicleIndex]].Paint);
+        texchag2.SetTexture(playerVehicleInfo.paints[PlayerProfile.Instance.LastPainted[PlayerProfile.Instance.PlayerVehicleIndex]].Paint);
         vehicles.Add (playerVehicle);
         playerVehicle.GetComponent<Driver>().SetBoS(PlayerProfile.Instance.BrakeOnSteer * 0.66f);
         playerVehicle.transform.FindChild("CarCamera").gameObject.SetActive(true);
@@ -1265,7 +1265,7 @@ public class GameLogic : MonoBehaviour
         WorldArrow.transform.localRotation = Quaternion.identity;
         WorldArrow.transform.localPosition = Vector3.zero;
 
-        playerVehicle.carName = playervehicle.Name;
+        playerVehicle.carName = playerVehicleInfo.Name;
         Texture map = RenderSettings.skybox.GetTexture("_Tex");
         for (int i = 0; i < vehicles.Count; i++)
         {
@@ -1327,7 +1327,7 @@ public class GameLogic : MonoBehaviour
         }
     }
 
-    private void CreateCarrierGameMode()
+    private void CreateCareerGameMode()
     {
         CurrentCareerEvent = CareerSettings.Instance.Career[GameSettings.Instance.currentCareerEvent];
         switch (gameMode)
@@ -1461,8 +1461,8 @@ public class GameLogic : MonoBehaviour
     public void BackFromItemShop()
     {
 	  ItemPanel.gameObject.SetActive(false);
-      Powertrain driver = playerVehicle.GetComponent(typeof(Powertrain)) as Powertrain;
-      driver.EngineTorqueMod = (GameSettings.Instance.UsedGameItems & GameItems.EnginePerformance) == GameItems.EnginePerformance ? (float) PlayerProfile.Instance.itemEngineMul : 1.0f;
+      Powertrain powertrain = playerVehicle.GetComponent(typeof(Powertrain)) as Powertrain;
+      powertrain.EngineTorqueMod = (GameSettings.Instance.UsedGameItems & GameItems.EnginePerformance) == GameItems.EnginePerformance ? (float) PlayerProfile.Instance.itemEngineMul : 1.0f;
       gameState = GameState.Starting;
       GameStateChanged();
     }
@@ -1498,9 +1498,9 @@ public class GameLogic : MonoBehaviour
         yield return new WaitForEndOfFrame();
         if (success)
         {
-            PlayerProfile.Instance.Coins += CareerRewad;
+            PlayerProfile.Instance.Coins += CareerReward;
             PlayerProfile.Instance.Save();
-            ResultsCareerRewardText.text = "$" + 2 * CareerRewad;
+            ResultsCareerRewardText.text = "$" + 2 * CareerReward;
             ResultsCareerRewardTextAnimator.Play("Change", -1, 0.0f);
         }
         ResultsCareerRewardDoubler.gameObject.SetActive(false);

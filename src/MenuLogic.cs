@@ -286,9 +286,9 @@ public class MenuLogic : MonoBehaviour
 		{
 
 			string dialog_title = Locale.Get("dialog.title.getmore");
-			string dialog_message4 = Locale.Get("dialog.message.getmore");
+			string dialog_message = Locale.Get("dialog.message.getmore");
 
-			Dialog.Instance.ShowDialog(dialog_title, dialog_message4, eDialogButton.Ok, null);
+			Dialog.Instance.ShowDialog(dialog_title, dialog_message, eDialogButton.Ok, null);
 		}
 
 	}

@@ -480,22 +480,22 @@ public class PlayerProfile : MonoBehaviour
 			ShowAds = ProtectedPlayerPrefs.GetInt("ShowADS", 1);
 		}
 		
-		string unlockedContenString;
+		string unlockedContentString;
 		if (!ProtectedPlayerPrefs.HasKey("unlockedContent")) {
-			unlockedContenString = PlayerPrefs.GetString(
+			unlockedContentString = PlayerPrefs.GetString(
 				"unlockedContent",
 				"Vehicles/Beetle 1,Vehicles/Beetle/chassis_01,Vehicles/Beetle/paint_thumb01,GreenFields");
 		}else{
-			unlockedContenString = ProtectedPlayerPrefs.GetString(
+			unlockedContentString = ProtectedPlayerPrefs.GetString(
 				"unlockedContent",
 				"Vehicles/Beetle 1,Vehicles/Beetle/chassis_01,Vehicles/Beetle/paint_thumb01,GreenFields");
 		}
 		
-		_unlockedContent = new List<string>(unlockedContenString.Split(","[0]));
+		_unlockedContent = new List<string>(unlockedContentString.Split(","[0]));
 		
 		string[] paintIndexStrings;
 		
-		int[] paintIndexs = new int[6];
+		int[] paintIndices = new int[6];
 		if (!ProtectedPlayerPrefs.HasKey("lastPainted")) {
 			paintIndexStrings = PlayerPrefs.GetString("lastPainted", "0,0,0,0,0,0").Split(","[0]);
 		}else{
@@ -503,9 +503,9 @@ public class PlayerProfile : MonoBehaviour
 		}
 		
 		for (int i = 0; i < paintIndexStrings.Length; i++)
-			paintIndexs[i] = Convert.ToInt32(paintIndexStrings[i]);
+			paintIndices[i] = Convert.ToInt32(paintIndexStrings[i]);
 		
-		_lastPainted = paintIndexs;
+		_lastPainted = paintIndices;
 		
 		MetricSystem = PlayerPrefs.GetInt("MetricSystem", 1) > 0 ;
 		Locale = PlayerPrefs.GetString ("Locale", "undefined");
@@ -578,7 +578,7 @@ public class PlayerProfile : MonoBehaviour
 		PlayerPrefs.Save();
 	}
 		
-	public int GetMoney() {
+	public int GetStars() {
 		
 		int stars = 0;
 		for (int i = 0; i < _careerRewards.Count; i++)
@@ -713,7 +713,7 @@ public class PlayerProfile : MonoBehaviour
 		Save();
 	}
 
-	public void IncreseFuel(uint c)
+	public void IncreaseFuel(uint c)
 	{
 		_Fuel += (int)c;
 
@@ -731,9 +731,9 @@ public class PlayerProfile : MonoBehaviour
 		}
 	}
 
-	public void DecreaseFuel(bool onlyrealoadtime = false)
+	public void DecreaseFuel(bool onlyReloadTime = false)
 	{
-		if(_Fuel > 0 || onlyrealoadtime)
+		if(_Fuel > 0 || onlyReloadTime)
 		{
 			if(_Fuel <= MAX_FUEL)
 			{
@@ -746,7 +746,7 @@ public class PlayerProfile : MonoBehaviour
 				}
 			}
 
-			if(!onlyrealoadtime)
+			if(!onlyReloadTime)
 				_Fuel = _Fuel - 1;
 		}
 	}

@@ -85,7 +85,7 @@ public class Rewardcards : MonoBehaviour
             case GameItems.RaceFirstPosition: PlayerProfile.Instance.ItemRaceCount += cardItems[cardIndex].quantity; break;
             case GameItems.CollectorMagnet: PlayerProfile.Instance.ItemCollectorCount += cardItems[cardIndex].quantity; break;
             case GameItems.JamLuckyGates: PlayerProfile.Instance.ItemJamCount += cardItems[cardIndex].quantity; break;
-            case GameItems.Fuel: PlayerProfile.Instance.IncreseFuel(1u); break;
+            case GameItems.Fuel: PlayerProfile.Instance.IncreaseFuel(1u); break;
             case GameItems.Coins: PlayerProfile.Instance.Coins += cardItems[cardIndex].quantity; break;
         }
         PlayerProfile.Instance.Save();

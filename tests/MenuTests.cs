@@ -109,7 +109,7 @@ public class MenuTests : GameTest
 		for (int i = 0; i < 10; i++) P.DecreaseFuel();
 		Run("click Career Career.OnSelect 2", "click MenuLogic Garage.OnStart");
 		Assert.Same(M.FuelShop, M.CurrentMenu);
-		P.IncreseFuel(1);
+		P.IncreaseFuel(1);
 		Run("click MenuLogic Garage.OnStart", "wait 1");
 		Assert.Equal("SandDunes", G.referenceTerrain.name);
 		Assert.Equal(GameMode.Jam, G.GameMode);

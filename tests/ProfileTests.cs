@@ -119,7 +119,7 @@ public class ProfileTests : GameTest
 		P.LastPlayedCareerLevel = 3;
 		P.SetRewardForCareerEvent(3, 2);
 		Assert.Equal(new[] { 3, 0, 0, 2 }, Enumerable.Range(0, 4).Select(P.GetRewardForCareerEvent));
-		Assert.Equal(5, P.GetMoney());
+		Assert.Equal(5, P.GetStars());
 		Assert.Equal(new[] { "Hawaii", "SandDunes" }, P.UnlockItemsForCareerEvent(1).Select(u => u.Value));
 		Assert.Empty(P.UnlockItemsForCareerEvent(1));
 		Assert.Equal("RedRock3", P.UnlockItemsForCareerEvent(2).Single().Value);
